@@ -84,21 +84,21 @@ namespace BetterRoblox
                 }
                 else if (Directory.Exists("C:\\Users\\" + Environment.UserName + "\\AppData\\Local\\Roblox\\Versions\\"))
                 {
-                    string[] files2 = Directory.GetFiles("C:\\Users\\" + Environment.UserName + "\\AppData\\Local\\Roblox\\Versions\\", "*.exe", SearchOption.AllDirectories);
-                    foreach (string file2 in files2)
+                    string[] files = Directory.GetFiles("C:\\Users\\" + Environment.UserName + "\\AppData\\Local\\Roblox\\Versions\\", "*.exe", SearchOption.AllDirectories);
+                    foreach (string file in files)
                     {
-                        if (file2.Contains("RobloxPlayerLauncher.exe"))
+                        if (file.Contains("RobloxPlayerLauncher.exe"))
                         {
                             try
                             {
-                                MyProject.Computer.FileSystem.DeleteFile(file2.Replace("RobloxPlayerLauncher.exe", "") + "content\\sounds\\ouch.ogg");
+                                MyProject.Computer.FileSystem.DeleteFile(file.Replace("RobloxPlayerLauncher.exe", "") + "content\\sounds\\ouch.ogg");
                             }
-                            catch (Exception ex3)
+                            catch (Exception ex)
                             {
-                                ProjectData.SetProjectError(ex3);
+                                ProjectData.SetProjectError(ex);
                                 ProjectData.ClearProjectError();
                             }
-                            File.Copy("ouch.ogg", file2.Replace("RobloxPlayerLauncher.exe", "") + "content\\sounds\\ouch.ogg");
+                            File.Copy("ouch.ogg", file.Replace("RobloxPlayerLauncher.exe", "") + "content\\sounds\\ouch.ogg");
                         }
                     }
                 }
@@ -108,9 +108,9 @@ namespace BetterRoblox
                 }
                 log("Done.");
             }
-            catch (Exception ex5)
+            catch (Exception ex)
             {
-                ProjectData.SetProjectError(ex5);
+                ProjectData.SetProjectError(ex);
                 log("Please run as administrator.");
                 ProjectData.ClearProjectError();
             }
