@@ -115,7 +115,7 @@ namespace BetterRoblox
                 ProjectData.ClearProjectError();
             }
             // Keeps the last message readable for one second before the console closes.
-            Thread.Sleep(0x3e8);
+            Thread.Sleep(1000);
         }
     }
 }
