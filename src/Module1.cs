@@ -7,7 +7,6 @@ namespace BetterRoblox
     using global::Microsoft.VisualBasic.CompilerServices;
     using global::BetterRoblox.My;
     using global::System.IO;
-    using global::System.Runtime.CompilerServices;
     using global::System.Security.Cryptography;
     using global::System.Timers;
     using global::System.Threading;
@@ -24,7 +23,7 @@ namespace BetterRoblox
             ForegroundColor = ConsoleColor.White;
             Write("] ");
             ForegroundColor = ConsoleColor.Magenta;
-            WriteLine(RuntimeHelpers.GetObjectValue(text));
+            WriteLine(text);
         }
 
         public static void banner()
