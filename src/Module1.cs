@@ -110,6 +110,7 @@ namespace BetterRoblox
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
+                log(ex.Message);
                 log("Please run as administrator.");
                 ProjectData.ClearProjectError();
             }
